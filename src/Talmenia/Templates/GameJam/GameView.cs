@@ -1,0 +1,72 @@
+using UnityEngine;
+using UnityEngine.UI;
+using MoreMountains.CorgiEngine;
+using MoreMountains.Tools;
+namespace Talmenia.Templates.GameJam
+{
+    public class GameView : MonoBehaviour
+    {
+
+        Transform btnUp;
+        Transform btnDown;
+        Transform btnLeft;
+        Transform btnRight;
+        InputManager recordedInput;
+
+        MMTouchJoystick joystick;
+
+        void Awake()
+        {
+            transform.Find("BtnReturn").GetComponent<Button>().onClick.AddListener(() =>
+            {
+                MMSingleton<CeLevelManager>.Instance.BackToMenu();
+            });
+
+            transform.Find("BtnRestart").GetComponent<Button>().onClick.AddListener(() =>
+            {
+                MMSingleton<CeLevelManager>.Instance.Restart();
+            });
+
+            transform.Find("BtnSkip").GetComponent<Button>().onClick.AddListener(() =>
+            {
+                MMSingleton<CeLevelManager>.Instance.LoadNextLevel(true);
+            });
+
+            recordedInput = MMSingleton<InputManager>.Instance;
+
+            // Found in Awake because OnEnable, which runs after it, subscribes to this joystick.
+            joystick = transform.Find("Joystick/Knob").GetComponent<MMTouchJoystick>();
+            joystick.transform.parent.gameObject.SetActive(true);
+        }
+
+        void OnEnable(){
+            joystick.JoystickValue.AddListener(OnJoystickDrag);
+        }
+
+        void OnDisable(){
+            joystick.JoystickValue.RemoveListener(OnJoystickDrag);
+        }
+
+        /// <summary>
+        /// A push of at least 0.5 upward presses jump, and anything lower releases it. The state
+        /// checks stop a press or release from firing again on every drag update.
+        /// </summary>
+        public void OnJoystickDrag(Vector2 joystickValue){
+            var joystickState = recordedInput.JumpButton.State.CurrentState;
+            if(joystickValue.y >= 0.5f)
+            {
+                if(joystickState != MMInput.ButtonStates.ButtonDown){
+                    recordedInput.JumpButton.TriggerButtonDown();
+                }
+            }
+            else
+            {
+                if(joystickState != MMInput.ButtonStates.Off && joystickState != MMInput.ButtonStates.ButtonUp){
+                    recordedInput.JumpButton.TriggerButtonUp();
+                }
+            }
+            // The whole vector, vertical part included, is passed on as movement.
+            recordedInput.SetMovement(joystickValue);
+        }
+    }
+}
