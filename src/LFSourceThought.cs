@@ -22,8 +22,13 @@ public class LFSourceThought : LFDraggableThought
     public virtual bool CheckAchievable(LFCharacter character) { return !owners.Contains(character.transform); }
     public virtual string GetContentText() { return LFDialogueTools.GetConversationEntryText(LFDialogueManager.MasterDatabase, conversationID, entryID); }
 
+    /// <summary>
+    /// A thought with owners appears, draggable, over its first owner, who becomes its sender.
+    /// </summary>
     protected override void Start()
     {
         base.Start();
+        if (owners.Count > 0)
+            Show(owners[0].GetComponent<LFCharacter>(), owners[0].GetComponent<LFCharacterThink>().GetThoughtHolderPos(), true);
     }
 }

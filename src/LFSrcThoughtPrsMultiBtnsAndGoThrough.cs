@@ -112,7 +112,7 @@ public class LFSrcThoughtPrsMultiBtnsAndGoThrough : LFSourceThought{
             {
                 foreach (var t in owners)
                 {
-                    if (t == keyButton.PressingPeople)
+                    if (t == keyButton.PressingPeople.transform)
                     {
                         key = false;
                         break;
@@ -134,7 +134,7 @@ public class LFSrcThoughtPrsMultiBtnsAndGoThrough : LFSourceThought{
             {
                 foreach (var t in owners)
                 {
-                    if (t == b.PressingPeople)
+                    if (t == b.PressingPeople.transform)
                     {
                         key = false;
 

@@ -39,7 +39,7 @@ public class LFSrcThoughtWantSomebodyPrsBtn:LFSourceThought
         {
             foreach (var p in owners)
             {
-                if (p == button.PressingPeople)
+                if (p == button.PressingPeople.transform)
                 {
                     return false;
                 }

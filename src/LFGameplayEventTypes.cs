@@ -1,0 +1,7 @@
+public enum LFGameplayEventTypes
+{
+    LevelComplete,
+    LevelFailed,
+    ThoughtDragStart,
+    ThoughtDragEnd
+}
