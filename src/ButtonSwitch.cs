@@ -99,9 +99,10 @@ public class ButtonSwitch : MonoBehaviour
             standingCtrllers.Remove(collision.GetComponent<CorgiController>());
             if (standingPersons.Count == 0)
             {
-                // The loop is stopped without clearing isPressed, so the button keeps its last
-                // state when everyone leaves.
+                // With nobody left on the trigger the loop stops and the button is released.
                 StopCoroutine(nameof(CheckIfSomebodyPressing));
+                isPressed = false;
+                PressingPeople = null;
             }
         }
     }
