@@ -81,7 +81,7 @@ public static class Scenes
         Buttons(select.transform, "BtnEnter", "BtnReturn");
         select.SetActive(false);
         var toggle = Obj("Level");
-        toggle.AddComponent<Image>();
+        toggle.AddComponent<Image>().color = Color.grey;
         toggle.AddComponent<Toggle>();
         Engine.MakePrefab(toggle);
         Add<StartView>(view, ("startBgm", new AudioClip { name = "TitleTheme" }), ("prefabLevelSelect", toggle));
