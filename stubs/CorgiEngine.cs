@@ -14,14 +14,12 @@ namespace MoreMountains.Tools
         protected static T _instance;
 
         /// <summary>The scene's instance, created when there is none.</summary>
-        public static T Instance
+        public static T Instance => _instance != null ? _instance : _instance = FindOrCreate();
+
+        internal static T FindOrCreate()
         {
-            get
-            {
-                if (_instance == null) _instance = FindObjectOfType<T>();
-                if (_instance == null) _instance = new GameObject(typeof(T).Name).AddComponent<T>();
-                return _instance;
-            }
+            T found = FindObjectOfType<T>();
+            return found != null ? found : new GameObject(typeof(T).Name).AddComponent<T>();
         }
 
         protected virtual void Awake() { _instance = this as T; }
@@ -32,15 +30,7 @@ namespace MoreMountains.Tools
     {
         protected static T _instance;
 
-        public static T Instance
-        {
-            get
-            {
-                if (_instance == null) _instance = FindObjectOfType<T>();
-                if (_instance == null) _instance = new GameObject(typeof(T).Name).AddComponent<T>();
-                return _instance;
-            }
-        }
+        public static T Instance => _instance != null ? _instance : _instance = MMSingleton<T>.FindOrCreate();
 
         protected virtual void Awake()
         {
