@@ -1,6 +1,7 @@
 // The start: registers the scenes, loads TitleScene, then reads one command a line from standard input
 // and runs frames, as the engine would for a player.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -12,7 +13,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    const string Help = "commands: click PATH | key NAME | joystick X Y | mouse down|drag|up X Y | touch began|moved|ended X Y | wait SECONDS | pause | resume | show";
+    const string Help = "commands: click PATH [N] | key NAME | joystick X Y | mouse down|drag|up X Y | touch began|moved|ended X Y | wait SECONDS | pause | resume | show";
 
     public static void Main()
     {
@@ -39,7 +40,7 @@ public static class Program
         switch (args[0])
         {
             case "click":
-                GameObject target = Find(args[1]);
+                GameObject target = args.Length > 2 ? Active(args[1]).ElementAtOrDefault(int.Parse(args[2]) - 1) : Find(args[1]);
                 if (target == null || !target.activeInHierarchy) { Console.WriteLine("no active object " + args[1]); return; }
                 if (target.GetComponent<Toggle>() is Toggle toggle) toggle.isOn = true;
                 else target.GetComponent<Button>().onClick.Invoke();
@@ -74,12 +75,23 @@ public static class Program
         return root.transform.Find(parts[1])?.gameObject;
     }
 
+    /// <summary>The active objects at a path: it and its siblings that share its last name.</summary>
+    static IEnumerable<GameObject> Active(string path)
+    {
+        int cut = path.LastIndexOf('/');
+        IEnumerable<GameObject> siblings = cut < 0 ? Engine.Roots : Children(Find(path.Substring(0, cut)));
+        return siblings.Where(go => go.name == path.Substring(cut + 1) && go.activeInHierarchy);
+    }
+
+    static IEnumerable<GameObject> Children(GameObject go) =>
+        go == null ? Enumerable.Empty<GameObject>() : go.GetComponentsInChildren<Transform>(true).Where(t => t.parent == go.transform).Select(t => t.gameObject);
+
     static void Show(GameObject go, string parent)
     {
         if (!go.activeInHierarchy) return;
         string path = parent + go.name;
         string text = go.GetComponent<TMP_Text>()?.text;
-        Console.WriteLine(path + " " + go.transform.position + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\""));
-        foreach (var child in go.GetComponentsInChildren<Transform>(true).Where(t => t.parent == go.transform)) Show(child.gameObject, path + "/");
+        Console.WriteLine(path + " " + go.transform.position + (string.IsNullOrEmpty(text) ? "" : " \"" + text + "\"") + (go.GetComponent<Toggle>()?.isOn == true ? " on" : ""));
+        foreach (var child in Children(go)) Show(child, path + "/");
     }
 }
