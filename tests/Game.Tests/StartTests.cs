@@ -69,6 +69,7 @@ public class StartTests : EngineTest
         Assert.Equal(new[] { Color.grey, Color.white }, toggles.Select(t => t.GetComponent<Image>().color));
 
         toggles[0].isOn = true;
+        Assert.False(toggles[1].isOn);
         Engine.Run(0.2f);
         Assert.Equal(Color.white, toggles[0].GetComponent<Image>().color);
         Click("StartView/LevelSelect/BtnReturn");
