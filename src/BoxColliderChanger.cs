@@ -18,7 +18,7 @@ public class BoxColliderChanger : MonoBehaviour
         BoxCollider remote = GetComponent<BoxCollider>();
         BoxCollider targetCollider = bindingTarget.GetComponent<BoxCollider>();
 
-        Vector3 center = transform.position - targetCollider.transform.position;
+        Vector3 center = targetCollider.transform.InverseTransformPoint(transform.TransformPoint(remote.center));
 
         DOTween.To(
             () => targetCollider.size,
@@ -28,7 +28,7 @@ public class BoxColliderChanger : MonoBehaviour
         DOTween.To(
             () => targetCollider.center,
             (value) => targetCollider.center = value,
-            center + remote.center, timeTransition);
+            center, timeTransition);
     }
 
     [ContextMenu("SyncBindingData")]

@@ -23,7 +23,7 @@ public class CeLevelManager : MMSingleton<CeLevelManager>
     public int MaxLevel { get; private set; }
 
     private const string Str_Prefs_PlayedTime = "playedTime";
-    float lastPauseTime;
+    static float lastPauseTime;
     float _timePlayed;
     private float TimePlayed
     {
@@ -58,6 +58,8 @@ public class CeLevelManager : MMSingleton<CeLevelManager>
     {
         // Wipes all saved prefs, play time included, not just level progress.
         PlayerPrefs.DeleteAll();
+        TimePlayed = 0;
+        lastPauseTime = Time.time;
         PlayingLevel = 1;
         Continue();
     }
@@ -108,8 +110,9 @@ public class CeLevelManager : MMSingleton<CeLevelManager>
             {
                 SceneManager.LoadScene("TitleScene");
                 //上报剧情结束
-                GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Game:Status:Finish", (int)(TimePlayed + Time.time));
+                GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Game:Status:Finish", (int)(TimePlayed + Time.time - lastPauseTime));
                 TimePlayed = 0;
+                lastPauseTime = Time.time;
             }
             else
             {
@@ -154,7 +157,8 @@ public class CeLevelManager : MMSingleton<CeLevelManager>
 
     void OnGameStop()
     {
-        // Adds time since the last resume or launch; lastPauseTime starts at 0.
+        // Adds time since the last resume, launch or reset; lastPauseTime starts at 0 and is static,
+        // so the instance each scene creates goes on from the last one's mark.
         TimePlayed += Time.time - lastPauseTime;
         LFGameplayEvent.Trigger(LFGameplayEventTypes.LevelFailed);
         GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Game:Status:Exit:Scene:" + SceneManager.GetActiveScene().name, (int)Time.time);

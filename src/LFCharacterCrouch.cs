@@ -48,20 +48,21 @@ public class LFCharacterCrouch : CharacterCrouch
 		}
 
 		// Without crawling, speed is forced to 0, overriding the crawl speed set just above.
-		if (!CrawlAuthorized)
+		if (!CrawlAuthorized && _characterHorizontalMovement != null)
 		{
 			_characterHorizontalMovement.MovementSpeed = 0;
 		}
     }
     /// <summary>
-    /// With no input manager this exits crouch but then reads its threshold below, so input must be
-    /// set while crouching.
+    /// With no input manager this exits crouch and stops there, as the checks below read its
+    /// threshold.
     /// </summary>
     protected override void CheckExitCrouch()
     {
 		if (_inputManager == null)
 		{
 			ExitCrouch();
+			return;
 		}
         
 		// if we're crouching of crawling

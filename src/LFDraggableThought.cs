@@ -18,8 +18,9 @@ public abstract class LFDraggableThought : LFThought
         {
             Collider.enabled = value;
             // Turning dragging off also forces ReadOnly so the border drops back to its default
-            // colour.
+            // colour; turning it on again leaves ReadOnly for WaitToDrag.
             if (!value) State = TState.ReadOnly;
+            else if (State == TState.ReadOnly) State = TState.WaitToDrag;
         }
     }
 
@@ -169,7 +170,7 @@ public abstract class LFDraggableThought : LFThought
             {
                 OnDrag();
             }
-            else if (m_touch.phase == TouchPhase.Ended)
+            else if (m_touch.phase == TouchPhase.Ended || m_touch.phase == TouchPhase.Canceled)
             {
                 m_touch = new Touch() { fingerId = -1 };
                 OnTouchEnd();
@@ -300,12 +301,14 @@ public abstract class LFDraggableThought : LFThought
 
     protected virtual void OnTouchEnd()
     {
-        if (State == TState.Blocked || State == TState.ReadOnly) return;
+        if (State != TState.DragOverNothing && State != TState.DragOverTarget) return;
 
         // The first character contacted receives the thought; characters that overlap later are
         // ignored while it stays in contact.
         if (State == TState.DragOverTarget)
         {
+            // Read-only until it is shown again, so a second release finds no drag to end.
+            State = TState.ReadOnly;
             contactObjects[0].GetComponent<LFCharacterThink>().HandleMessage(this);
             OnSendOut?.Invoke(this);
         }

@@ -76,5 +76,6 @@ public class TrickSlider : MonoBehaviour
     private void OnDestroy()
     {
         targetTrans.DOKill();
+        BindingSwitch = null;
     }
 }

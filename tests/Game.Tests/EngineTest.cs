@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -12,6 +13,8 @@ public abstract class EngineTest
     protected EngineTest()
     {
         Engine.Reset();
+        // A fresh launch also clears the play time mark that CeLevelManager keeps across scenes.
+        typeof(CeLevelManager).GetField("lastPauseTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
         Scenes.Register();
         Console.SetOut(Output);
     }

@@ -66,6 +66,13 @@ public class GameplayTests : EngineTest
         Engine.Frame();
         Assert.Equal(Idle, hero.MovementState.CurrentState);
 
+        var crouch = hero.GetComponent<LFCharacterCrouch>();
+        crouch.CrawlAuthorized = false;
+        Engine.Set(crouch, "_characterHorizontalMovement", null);
+        Move(0, -1);
+        Engine.Frame();
+        Assert.Equal(Crouching, hero.MovementState.CurrentState);
+
         hero.MovementState.ChangeState(Gripping);
         Move(0, -1);
         Engine.Frame();
@@ -302,5 +309,10 @@ public class GameplayTests : EngineTest
         changer.SyncCollider();
         Assert.Equal(new Vector3(2, 0), changer.transform.position);
         Assert.Equal((Vector3.one, new Vector3(3, 2)), (own.size, own.center));
+
+        target.transform.localScale = new Vector3(2, 2, 1);
+        changer.Change();
+        Engine.Run(1.1f);
+        Assert.Equal(new Vector3(1.5f, 1), target.center);
     }
 }

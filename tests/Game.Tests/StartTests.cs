@@ -153,6 +153,8 @@ public class StartTests : EngineTest
         Assert.Equal(MMInput.ButtonStates.ButtonDown, jump.CurrentState);
         Engine.Run(0.1f);
         Assert.True(Find("Hero").transform.position.y > 0);
+        Joystick(0, 0.7f);
+        Assert.Equal(MMInput.ButtonStates.ButtonPressed, jump.CurrentState);
         Joystick(0, 0.1f);
         Assert.Equal(MMInput.ButtonStates.ButtonUp, jump.CurrentState);
         Joystick(1, 0);
@@ -222,9 +224,10 @@ public class StartTests : EngineTest
     {
         Level();
         Engine.IsMobile = true;
-        foreach (var (phase, x, y) in new[] { (TouchPhase.Began, 0f, 3.5f), (TouchPhase.Moved, 8f, 1f), (TouchPhase.Ended, 8f, 1f) })
+        foreach (var (finger, phase, x, y) in new[] { (2, TouchPhase.Began, 0f, 3.5f), (2, TouchPhase.Canceled, 0f, 3.5f),
+            (3, TouchPhase.Began, 0f, 3.5f), (3, TouchPhase.Moved, 8f, 1f), (3, TouchPhase.Ended, 8f, 1f) })
         {
-            Engine.Touches.Add(new Touch { fingerId = 3, phase = phase, position = new Vector2(x, y) });
+            Engine.Touches.Add(new Touch { fingerId = finger, phase = phase, position = new Vector2(x, y) });
             Engine.Frame();
         }
         Assert.False(Source.gameObject.activeSelf);
@@ -238,11 +241,16 @@ public class StartTests : EngineTest
         LFSourceThought source = Source;
         int cancelled = 0;
         source.OnDragCancel.AddListener(_ => cancelled++);
+        source.CanDrag = false;
+        source.CanDrag = true;
+        Mouse(true, 0, 3.5f);
+        Mouse(false, 0, 3.5f);
+        Assert.Equal((1, WaitToDrag), (cancelled, source.State));
         Mouse(true, 0, 3.5f);
         Mouse(true, -8, 3.5f);
         Assert.Equal(-1.99f, source.transform.position.x, 3);
         Mouse(false, -8, 3.5f);
-        Assert.Equal((1, WaitToDrag, new Vector3(0, 3)), (cancelled, source.State, source.transform.position));
+        Assert.Equal((2, WaitToDrag, new Vector3(0, 3)), (cancelled, source.State, source.transform.position));
         Assert.True(Cursor.visible);
 
         source.Show(source.Sender, new Vector3(-4, 3), true);

@@ -55,7 +55,7 @@ namespace Talmenia.Templates.GameJam
             var joystickState = recordedInput.JumpButton.State.CurrentState;
             if(joystickValue.y >= 0.5f)
             {
-                if(joystickState != MMInput.ButtonStates.ButtonDown){
+                if(joystickState != MMInput.ButtonStates.ButtonDown && joystickState != MMInput.ButtonStates.ButtonPressed){
                     recordedInput.JumpButton.TriggerButtonDown();
                 }
             }
