@@ -111,7 +111,7 @@ public class ButtonSwitch : MonoBehaviour
     {
         while (true)
         {
-            bool flag = false;
+            bool somebodyPressing = false;
 
             for (int i = 0; i < standingPersons.Count; i++)
             {
@@ -123,12 +123,12 @@ public class ButtonSwitch : MonoBehaviour
                 {
                     // The first matching player wins; others standing on it are ignored.
                     PressingPeople = standingPersons[i];
-                    flag = true;
+                    somebodyPressing = true;
                     break;
                 }
             }
 
-            isPressed = flag;
+            isPressed = somebodyPressing;
             if (!isPressed)
                 PressingPeople = null;
 

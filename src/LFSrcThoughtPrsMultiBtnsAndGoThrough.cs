@@ -49,7 +49,7 @@ public class LFSrcThoughtPrsMultiBtnsAndGoThrough : LFSourceThought{
     /// </summary>
     public override bool CheckAchievable(LFCharacter character)
     {
-        bool flag = false;
+        bool achievable = false;
         if (owners.Contains(character.transform))
             return false;
         foreach (var b in buttons)
@@ -58,18 +58,18 @@ public class LFSrcThoughtPrsMultiBtnsAndGoThrough : LFSourceThought{
             if (b.transform.position.x < trick.position.x &&
                 character.transform.position.x < trick.position.x)
             {
-                flag = true;
+                achievable = true;
                 break;
             }
             else if (b.transform.position.x > trick.position.x &&
                      character.transform.position.x > trick.position.x)
             {
-                flag = true;
+                achievable = true;
                 break;
             }
         }
 
-        return flag;
+        return achievable;
     }
         
 

@@ -10,24 +10,24 @@ public class LFSrcThoughtWantSomebodyPrsBtn:LFSourceThought
     /// </summary>
     public override bool CheckAchievable(LFCharacter character)
     {
-        bool flag = true;
+        bool achievable = true;
 
         if (owners.Contains(character.transform))
         {
-            flag = false;
+            achievable = false;
         }
         else if(button.transform.position.x > trick.position.x && 
                 character.transform.position.x < trick.position.x)
         {
-            flag = false;
+            achievable = false;
         }
         else if (button.transform.position.x < trick.position.x && 
                  character.transform.position.x > trick.position.x)
         {
-            flag = false;
+            achievable = false;
         }
 
-        return flag;
+        return achievable;
     }
 
     /// <summary>

@@ -52,16 +52,16 @@ namespace Talmenia.Templates.GameJam
         /// checks stop a press or release from firing again on every drag update.
         /// </summary>
         public void OnJoystickDrag(Vector2 joystickValue){
-            var joystickState = recordedInput.JumpButton.State.CurrentState;
+            var jumpButtonState = recordedInput.JumpButton.State.CurrentState;
             if(joystickValue.y >= 0.5f)
             {
-                if(joystickState != MMInput.ButtonStates.ButtonDown && joystickState != MMInput.ButtonStates.ButtonPressed){
+                if(jumpButtonState != MMInput.ButtonStates.ButtonDown && jumpButtonState != MMInput.ButtonStates.ButtonPressed){
                     recordedInput.JumpButton.TriggerButtonDown();
                 }
             }
             else
             {
-                if(joystickState != MMInput.ButtonStates.Off && joystickState != MMInput.ButtonStates.ButtonUp){
+                if(jumpButtonState != MMInput.ButtonStates.Off && jumpButtonState != MMInput.ButtonStates.ButtonUp){
                     recordedInput.JumpButton.TriggerButtonUp();
                 }
             }
