@@ -48,7 +48,7 @@ public class ButtonSwitch : MonoBehaviour
                         .SetEase(Ease.Linear);
                     // The confirm event fires only when the sink finishes; a release before then
                     // kills the tween, so it never fires.
-                    animTween.onComplete += () => { onPressComfirm?.Invoke(); };
+                    animTween.onComplete += () => { onPressConfirm?.Invoke(); };
                     OnPressDown?.Invoke();
                 }
                 else
@@ -64,7 +64,7 @@ public class ButtonSwitch : MonoBehaviour
 
     public event UnityAction OnPressDown;
     public event UnityAction OnPressRelease;
-    public event UnityAction onPressComfirm;
+    public event UnityAction onPressConfirm;
 
     private void Start()
     {

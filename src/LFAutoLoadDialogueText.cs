@@ -32,8 +32,8 @@ public class LFAutoLoadDialogueText: MonoBehaviour
         {
             // At play time the master database is used; in the editor the scene's own database is
             // read so the preview works without running.
-            DialogueDatabase dialogueDatabse = Application.isPlaying? LFDialogueManager.MasterDatabase : LFDialogueTools.GetCurrentSceneDialogueDatabase();
-            LbContent.text = LFDialogueTools.GetConversationEntryText(dialogueDatabse, conversationID, entryID);
+            DialogueDatabase dialogueDatabase = Application.isPlaying? LFDialogueManager.MasterDatabase : LFDialogueTools.GetCurrentSceneDialogueDatabase();
+            LbContent.text = LFDialogueTools.GetConversationEntryText(dialogueDatabase, conversationID, entryID);
         }
     }
 

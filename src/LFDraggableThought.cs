@@ -411,7 +411,7 @@ public abstract class LFDraggableThought : LFThought
     }
 
 
-    protected virtual void ClearBuubleTween()
+    protected virtual void ClearBubbleTween()
     {
         // Kill(false) stops the tween where it is without jumping to its end value, so a new fade
         // starts from the current look.
@@ -421,7 +421,7 @@ public abstract class LFDraggableThought : LFThought
 
     protected virtual void ShowBubble()
     {
-        ClearBuubleTween();
+        ClearBubbleTween();
         Color finalColor = renderBubble.color;
         finalColor.a = 0;
         renderBubble.color = finalColor;
@@ -432,7 +432,7 @@ public abstract class LFDraggableThought : LFThought
 
     protected virtual void HideBubble()
     {
-        ClearBuubleTween();
+        ClearBubbleTween();
         tweenFadeBubble = renderBubble.DOFade(0f, 0.2f);
         tweenScaleBubble = renderBubble.transform.DOScale(0, 0.2f);
     }

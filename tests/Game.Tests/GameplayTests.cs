@@ -88,7 +88,7 @@ public class GameplayTests : EngineTest
         int down = 0, up = 0, confirm = 0;
         button.OnPressDown += () => down++;
         button.OnPressRelease += () => up++;
-        button.onPressComfirm += () => confirm++;
+        button.onPressConfirm += () => confirm++;
         Engine.Frame();
         Move(0, -1);
         Engine.Frame();
