@@ -208,6 +208,6 @@ public static class Scenes
 
         var exit = Obj("Exit", null, 16, 0, "Ignore Raycast");
         Box(exit, 1, 2, true);
-        exit.AddComponent<TriggerListener>().OnTriggerEnter.AddListener(_ => MMSingleton<CeLevelManager>.Instance.LoadNextLevel(false));
+        exit.AddComponent<TriggerListener>().OnTriggerEnter.AddListener(_ => CeLevelManager.Instance.LoadNextLevel(false));
     }
 }

@@ -227,7 +227,7 @@ public abstract class LFDraggableThought : LFThought
             // thought slides along it.
             if (dragOffset.x != 0)
             {
-                raycast = Physics2D.BoxCast((Vector2)transform.position + (Vector2)transContent.localPosition, Collider.size, 0, xDir * Vector2.right, xDir * dragOffset.x, (int)staticProperty.dragBlockedMask);
+                raycast = Physics2D.BoxCast((Vector2)transform.position + (Vector2)transContent.localPosition, Collider.size, 0, xDir * Vector2.right, xDir * dragOffset.x, staticProperty.dragBlockedMask);
                 if (raycast)
                 {
                     reachDir.x = xDir;
@@ -248,7 +248,7 @@ public abstract class LFDraggableThought : LFThought
             }
             if (dragOffset.y != 0)
             {
-                raycast = Physics2D.BoxCast((Vector2)transform.position + (Vector2)transContent.localPosition, Collider.size, 0, yDir * Vector2.up, yDir * dragOffset.y, (int)staticProperty.dragBlockedMask);
+                raycast = Physics2D.BoxCast((Vector2)transform.position + (Vector2)transContent.localPosition, Collider.size, 0, yDir * Vector2.up, yDir * dragOffset.y, staticProperty.dragBlockedMask);
                 if (raycast)
                 {
                     reachDir.y = yDir;
@@ -336,7 +336,7 @@ public abstract class LFDraggableThought : LFThought
     {
         // The sender's own character is never a target; only objects on the Enemies layer with an
         // enabled think component count.
-        if (go != Sender.gameObject && go.gameObject.layer == LayerMask.NameToLayer("Enemies"))
+        if (go != Sender.gameObject && go.layer == LayerMask.NameToLayer("Enemies"))
         {
             LFCharacter character = go.GetComponent<LFCharacter>();
             LFCharacterThink characterThink = go.GetComponent<LFCharacterThink>();
@@ -353,7 +353,7 @@ public abstract class LFDraggableThought : LFThought
 
     protected virtual void OnObjectExit(GameObject go)
     {
-        if (go != Sender.gameObject && go.gameObject.layer == LayerMask.NameToLayer("Enemies"))
+        if (go != Sender.gameObject && go.layer == LayerMask.NameToLayer("Enemies"))
         {
             LFCharacter character = go.GetComponent<LFCharacter>();
             if (character != null)
@@ -385,7 +385,7 @@ public abstract class LFDraggableThought : LFThought
         {
             // A zero-distance cast tests overlap at the spawn point; a thought that appears inside
             // a wall begins Blocked and cannot be picked up.
-            if(Physics2D.BoxCast((Vector2)transform.position + (Vector2)transContent.localPosition, Collider.size, 0, Vector2.zero, 0, (int)staticProperty.dragBlockedMask))
+            if(Physics2D.BoxCast((Vector2)transform.position + (Vector2)transContent.localPosition, Collider.size, 0, Vector2.zero, 0, staticProperty.dragBlockedMask))
                 State = TState.Blocked;
             else
                 State = TState.WaitToDrag;

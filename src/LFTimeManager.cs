@@ -14,7 +14,7 @@ public class LFTimeManager : MMTimeManager
     public override void Initialization()
     {
         TargetTimeScale = NormalTimescale;
-        _timeScaleProperties = new Stack<MoreMountains.Feedbacks.TimeScaleProperties>();
+        _timeScaleProperties = new Stack<TimeScaleProperties>();
         // Zero means not yet captured.
         if (ifdTime == 0)
             ifdTime = Time.fixedDeltaTime;

@@ -172,7 +172,7 @@ public class StartTests : EngineTest
         Assert.Equal(2, PlayerPrefs.GetInt("playingLevel", 0));
         Assert.Matches("Progression Complete:Level:Level1:[0-9]+", Output.ToString());
 
-        MMSingleton<CeLevelManager>.Instance.LoadNextLevel();
+        CeLevelManager.Instance.LoadNextLevel();
         Engine.Run(1);
         Assert.Equal("TitleScene", Scene);
         Assert.Contains("Design Game:Status:Finish", Output.ToString());

@@ -19,20 +19,20 @@ namespace Talmenia.Templates.GameJam
         {
             transform.Find("BtnReturn").GetComponent<Button>().onClick.AddListener(() =>
             {
-                MMSingleton<CeLevelManager>.Instance.BackToMenu();
+                CeLevelManager.Instance.BackToMenu();
             });
 
             transform.Find("BtnRestart").GetComponent<Button>().onClick.AddListener(() =>
             {
-                MMSingleton<CeLevelManager>.Instance.Restart();
+                CeLevelManager.Instance.Restart();
             });
 
             transform.Find("BtnSkip").GetComponent<Button>().onClick.AddListener(() =>
             {
-                MMSingleton<CeLevelManager>.Instance.LoadNextLevel(true);
+                CeLevelManager.Instance.LoadNextLevel(true);
             });
 
-            recordedInput = MMSingleton<InputManager>.Instance;
+            recordedInput = InputManager.Instance;
 
             // Found in Awake because OnEnable, which runs after it, subscribes to this joystick.
             joystick = transform.Find("Joystick/Knob").GetComponent<MMTouchJoystick>();

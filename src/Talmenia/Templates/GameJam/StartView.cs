@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using MoreMountains.Tools;
 using DG.Tweening;
 namespace Talmenia.Templates.GameJam
 {
@@ -51,7 +50,7 @@ namespace Talmenia.Templates.GameJam
             var btnStart = transform.Find("Menu/BtnStart").GetComponent<Button>();
             // Level 1 counts as a fresh game. Any other level offers continue plus a new-game
             // button.
-            if (MMSingleton<CeLevelManager>.Instance.PlayingLevel == 1)
+            if (CeLevelManager.Instance.PlayingLevel == 1)
             {
                 btnStart.GetComponent<TextMeshProUGUI>().text = "开始游戏";
             }
@@ -61,13 +60,13 @@ namespace Talmenia.Templates.GameJam
                 var btnNew = transform.Find("Menu/BtnNew").GetComponent<Button>();
                 btnNew.onClick.AddListener(() =>
                 {
-                    MMSingleton<CeLevelManager>.Instance.NewGame();
+                    CeLevelManager.Instance.NewGame();
                 });
                 btnNew.gameObject.SetActive(true);
             }
             btnStart.onClick.AddListener(() =>
             {
-                MMSingleton<CeLevelManager>.Instance.Continue();
+                CeLevelManager.Instance.Continue();
             });
 
             var btnSelect = transform.Find("Menu/BtnSelect").GetComponent<Button>();
@@ -95,7 +94,7 @@ namespace Talmenia.Templates.GameJam
             var btnEnter = transSelect.Find("BtnEnter").GetComponent<Button>();
             btnEnter.onClick.AddListener(() =>
             {
-                MMSingleton<CeLevelManager>.Instance.LoadLevel(selectedLevel);
+                CeLevelManager.Instance.LoadLevel(selectedLevel);
             });
             groupToggle = transfSelections.GetComponentInChildren<ToggleGroup>();
 
@@ -111,7 +110,7 @@ namespace Talmenia.Templates.GameJam
                 });
             });
 
-            for (int i = 0; i < MMSingleton<CeLevelManager>.Instance.MaxLevel; i++)
+            for (int i = 0; i < CeLevelManager.Instance.MaxLevel; i++)
             {
                 var level = Instantiate(prefabLevelSelect, transfSelections);
                 var togLevel = level.GetComponent<Toggle>();
@@ -134,7 +133,7 @@ namespace Talmenia.Templates.GameJam
             // PlayingLevel must lie in 1..MaxLevel or this index is out of range. Turning the
             // toggle on runs its listener, so selectedLevel and the highlight start at the current
             // level.
-            levelSelections[MMSingleton<CeLevelManager>.Instance.PlayingLevel - 1].isOn = true;
+            levelSelections[CeLevelManager.Instance.PlayingLevel - 1].isOn = true;
             #endregion
 
             #region 表现层初始化//用于进入游戏时的场景转换效果
@@ -151,9 +150,9 @@ namespace Talmenia.Templates.GameJam
             }
             #endregion
             // The menu music is started only when the sound manager has no BGM source yet.
-            if (MMPersistentSingleton<SoundManager>.Instance.SourceBGM == null)
+            if (SoundManager.Instance.SourceBGM == null)
             {
-                MMPersistentSingleton<SoundManager>.Instance.PlayBGM(startBgm);
+                SoundManager.Instance.PlayBGM(startBgm);
             }
         }
     }
