@@ -58,8 +58,8 @@ public class LFResponseThought : LFDraggableThought
         Vector2 size;
         if (readOnly)
         {
-            // Integer division happens before the ceiling, so it truncates. Example: 30 characters
-            // with originSizeX 4 gives 30/8, so 3 lines.
+            // The division is a float one and the ceiling rounds it up. Example: 30 characters
+            // with originSizeX 4 gives 30/8 = 3.75, so 4 lines.
             float lines = Mathf.CeilToInt(content.Length / (originSizeX * fontPerUnit));
             // A single line shrinks the width to fit the text; height is lines/2, clamped to
             // 1..100. Example: 10 characters on one line gives width 5 and height 1.
